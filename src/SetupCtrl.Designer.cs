@@ -325,7 +325,7 @@ namespace GearboxHeatPrediction
 
     internal ABB.Robotics.RobotStudio.DataRecorderBase DataRecorder { get; private set; }
 
-    private GearboxHeatPrediction.Prediction _prediction;
+    private global::GearboxHeatPrediction.Prediction _prediction;
 
     private RobotStudio.UI.DataRecorder.DataRecorderDBSink DataRecorderDbSink { get; set; }
 
