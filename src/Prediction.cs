@@ -166,7 +166,7 @@ namespace GearboxHeatPrediction
                     // Cycle time is derived from cycles per hour; for example, 60 cycles gives 60
                     // s, and a 42 s recording leaves 18 s of waiting. A recording at least as long
                     // as the cycle raises an input-error event instead.
-                    double cycleTime = 3600 / setupData.numberOfCycles;
+                    double cycleTime = 3600.0 / setupData.numberOfCycles;
                     if (cycleTime > TimeForRecording)
                     {
                         timeForWaiting = cycleTime - TimeForRecording;
@@ -268,7 +268,7 @@ namespace GearboxHeatPrediction
                         AddSuppliedEnergy(tk, vk, joint);
                         // Entries 6..11 are the fan variants of joints 0..5 and receive the same
                         // standstill samples.
-                        if (joint < 6 && _jointCfg[joint].fanPossible)
+                        if (joint < 6 && _jointCfg[joint + 6].fanPossible)
                         {
                             AddSuppliedEnergy(tk, vk, joint + 6);
                         }
