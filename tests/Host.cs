@@ -21,7 +21,8 @@ namespace GearboxHeatPrediction.Tests
     {
         public Host(bool full, params string[] files)
         {
-            Folder = Write(files);
+            Folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Write(Folder, files);
             Window = new MainWindow();
             Station = Station.Open(Folder);
             if (full)
@@ -52,9 +53,11 @@ namespace GearboxHeatPrediction.Tests
             get { return Simulator.DataRecorder.Sinks["SinkPrediction"] as DataRecorderDBSink; }
         }
 
-        public static string Write(params string[] files)
+        /// <summary>
+        /// Writes the files, pairs of path and content, into the folder; gives the folder.
+        /// </summary>
+        public static string Write(string folder, params string[] files)
         {
-            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             for (int i = 0; i < files.Length; i += 2)
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(folder, files[i])));
@@ -118,6 +121,29 @@ namespace GearboxHeatPrediction.Tests
             ErrorProvider errors = (ErrorProvider)typeof(SetupCtrl)
                 .GetField("errorProvider1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(setup);
             return errors.GetError(Find<TextBox>(textBox));
+        }
+
+        /// <summary>
+        /// Runs the action and closes the message box that it shows; gives the box's caption.
+        /// </summary>
+        public static string CloseMessageBox(Action action)
+        {
+            string caption = null;
+            using (Timer timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (sender, e) =>
+                {
+                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => !(f is MainWindow));
+                    if (box != null)
+                    {
+                        caption = box.Text;
+                        box.Close();
+                    }
+                };
+                timer.Start();
+                action();
+            }
+            return caption;
         }
 
         public void Type(string textBox, string text)

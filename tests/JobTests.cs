@@ -1,6 +1,10 @@
 using ABB.Robotics.RobotStudio.Environment;
 using ABB.Robotics.RobotStudio.Stations;
+using RobotStudio.UI.DataRecorder;
+using System;
+using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Xunit;
 
 namespace GearboxHeatPrediction.Tests
@@ -40,6 +44,67 @@ namespace GearboxHeatPrediction.Tests
         }
 
         [Fact]
+        public void J2_OpenTheSetupWindow()
+        {
+            using (Host host = new Host(false, "CTRL/configuration.txt", Host.StandardConfig(45),
+                "CTRL/ROB_1.csv", Host.StandardMotion(10), "CTRL/ROB_2.csv", Host.StandardMotion(10)))
+            {
+                host.Station.Irc5Controllers[0].AddMechanicalUnit(new RsMechanicalUnit("TRACK", MechanicalUnitType.External, null));
+                host.Click("GearboxHeatSetup");
+                host.Click("GearboxHeatSetup");
+                Assert.Equal(24, host.Sink.Signals.Count);
+                Assert.Equal("Gearbox Heat Prediction", UIEnvironment.Windows.Single().Caption);
+                Assert.Equal(new[] { "CTRL: T_ROB_1 <ROB_1>", "CTRL: T_ROB_2 <ROB_2>" }, host.Rows("listViewControllers"));
+                Assert.Equal("45°C", host.Find<TextBox>("textBoxTemperature").Text);
+                Assert.Equal(3, host.Find<TrackBar>("trackBarTemperature").Value);
+            }
+        }
+
+        [Fact]
+        public void J3_TurnRecordingOnAndOff()
+        {
+            using (Host host = new Host(false, Robot))
+            {
+                host.Click("GearboxHeatSetup");
+                Assert.False(host.Sink.Enabled);
+                host.Click("GearboxHeatEnabled");
+                Assert.True(host.Button("GearboxHeatEnabled").Checked);
+                Assert.True(host.Sink.Enabled);
+                host.Click("GearboxHeatEnabled");
+                Assert.False(host.Button("GearboxHeatEnabled").Checked);
+                Assert.False(host.Sink.Enabled);
+            }
+        }
+
+        [Fact]
+        public void J4_RecordACycle()
+        {
+            using (Host host = new Host(false, Robot))
+            {
+                host.Click("GearboxHeatSetup");
+                host.Click("GearboxHeatEnabled");
+                bool playWhileRecording = true;
+                EventHandler running = (sender, e) => playWhileRecording &= Simulator.State != SimulationState.Running
+                    || host.Button("GearboxHeatPlay").Enabled;
+                Simulator.StateChanged += running;
+                host.Click("GearboxHeatPlay");
+                Simulator.StateChanged -= running;
+                Assert.False(playWhileRecording);
+                Assert.True(host.Button("GearboxHeatPlay").CompletionTask.IsCompleted);
+                Assert.Equal(new[] { "Recording 1 | 0:00:01 | 1" }, host.Rows("listViewRecordings"));
+                Assert.True(host.Button("GearboxHeatPlay").Enabled);
+            }
+            using (Host host = new Host(true, Robot))
+            {
+                host.Click("GearboxHeatSetup");
+                host.Click("GearboxHeatEnabled");
+                host.Window.Play();
+                host.Window.Play();
+                Assert.Equal(new[] { "Recording 1 | 0:00:01 | 1", "Recording 2 | 0:00:01 | 2" }, host.Rows("listViewRecordings"));
+            }
+        }
+
+        [Fact]
         public void J5_PredictGearboxHeat()
         {
             using (Host host = new Host(false, Robot))
@@ -56,6 +121,107 @@ namespace GearboxHeatPrediction.Tests
                     "5 | 75% | N/A | ",
                     "6 | 90% | N/A | Reprogram"
                 }, host.Calculate());
+            }
+        }
+
+        [Fact]
+        public void J6_CatchWrongTypedInput()
+        {
+            using (Host host = new Host(false, Robot))
+            {
+                host.OpenAndRecord();
+                Button calculate = host.Find<Button>("buttonCalculate");
+                host.Find<RadioButton>("radioButtonDefineCycles").Checked = true;
+                foreach (string wrong in new[] { "", "abc", "0" })
+                {
+                    host.Type("textBoxCycles", wrong);
+                    Assert.Equal("Value {0} is not valid.", host.Error("textBoxCycles"));
+                    Assert.False(calculate.Enabled);
+                }
+                host.Type("textBoxCycles", "1");
+                Assert.True(calculate.Enabled);
+                host.Find<RadioButton>("radioButtonWaitingTime").Checked = true;
+                Assert.Equal("", host.Error("textBoxCycles"));
+                foreach (string wrong in new[] { "1,5", "0", "3600.5" })
+                {
+                    host.Type("textBoxWaitingTime", wrong);
+                    Assert.Equal("Value {0} is not valid. Value must be between 0 and 3600.", host.Error("textBoxWaitingTime"));
+                    Assert.False(calculate.Enabled);
+                }
+            }
+        }
+
+        [Fact]
+        public void J6_CatchInputThatTheRecordingDoesNotFit()
+        {
+            using (Host host = new Host(false, Robot))
+            {
+                host.OpenAndRecord();
+                Assert.Equal(6, host.Calculate().Length);
+                host.Find<RadioButton>("radioButtonDefineCycles").Checked = true;
+                host.Type("textBoxCycles", "3600");
+                Assert.Empty(host.Calculate());
+                Assert.Equal("Cycles time is too high. Value may be too low.", host.Error("textBoxCycles"));
+
+                host.Find<RadioButton>("radioButtonContinuous").Checked = true;
+                Assert.Equal(6, host.Calculate().Length);
+                host.Find<RadioButton>("radioButtonWaitingTime").Checked = true;
+                host.Type("textBoxWaitingTime", "3600");
+                Assert.Empty(host.Calculate());
+                Assert.Equal("Time of process cycle overfilled. Please add waiting time until process cycle.", host.Error("textBoxWaitingTime"));
+
+                // A robot added after the recording has no data in it.
+                host.Find<RadioButton>("radioButtonContinuous").Checked = true;
+                Host.Write(host.Folder, Robot.Select(f => f.Replace("CTRL/", "added/CTRL2/")).ToArray());
+                host.Station.AddController(RsIrc5Controller.Load(Path.Combine(host.Folder, "added", "CTRL2")));
+                host.Find<ListView>("listViewControllers").Items[1].Selected = true;
+                Assert.Equal("Missing controller data", Host.CloseMessageBox(() => host.Calculate()));
+            }
+        }
+
+        [Fact]
+        public void J7_FollowTheStation()
+        {
+            using (Host host = new Host(false, Robot))
+            {
+                host.Click("GearboxHeatSetup");
+                host.Click("GearboxHeatEnabled");
+                Host.Write(host.Folder, Robot.Select(f => f.Replace("CTRL/", "added/CTRL2/")).ToArray());
+                host.Station.AddController(RsIrc5Controller.Load(Path.Combine(host.Folder, "added", "CTRL2")));
+                Assert.Equal(24, host.Sink.Signals.Count);
+                Assert.Equal(new[] { "CTRL: T_ROB_1 <ROB_1>", "CTRL2: T_ROB_1 <ROB_1>" }, host.Rows("listViewControllers"));
+
+                host.Station.RemoveController(host.Station.Irc5Controllers[0]);
+                Assert.Equal(new[] { "CTRL2: T_ROB_1 <ROB_1>" }, host.Rows("listViewControllers"));
+
+                host.Click("GearboxHeatPlay");
+                DataRecorderDBSink sink = host.Sink;
+                Assert.Single(sink.DBStuff.GetSessions());
+                Station.Open(Host.Write(Path.Combine(host.Folder, "other"), Robot));
+                Assert.Empty(UIEnvironment.Windows);
+                Assert.Null(host.Sink);
+                Assert.Empty(sink.DBStuff.GetSessions());
+                Assert.False(host.Button("GearboxHeatEnabled").Checked);
+            }
+        }
+
+        [Fact]
+        public void J8_ReadAControllersSettings()
+        {
+            string config = Host.StandardConfig(30) + "MOC SIS_EXTERNAL r2_sis_param -ambient_temperature 45\n"
+                + Host.Joint("r2_sis_joint_0_fan", 50, 40, 1, 1);
+            using (Host host = new Host(false, "A/configuration.txt", config, "A/ROB_1.csv", Host.StandardMotion(10),
+                "A/ROB_2.csv", Host.StandardMotion(10), "B/ROB_1.csv", Host.StandardMotion(10)))
+            {
+                Prediction prediction = new Prediction();
+                RsIrc5Controller a = host.Station.Irc5Controllers[0];
+                RsIrc5Controller b = host.Station.Irc5Controllers[1];
+                Assert.True(prediction.IsCompactGearboxController(a.SystemId, a.MechanicalUnits[0]));
+                Assert.False(prediction.IsCompactGearboxController(a.SystemId, a.MechanicalUnits[1]));
+                Assert.False(prediction.IsCompactGearboxController(b.SystemId, b.MechanicalUnits[0]));
+                Assert.Equal(30, prediction.GetAmbientTemperature());
+                Assert.Equal(45, prediction.GetAmbientTemperature(a.SystemId, a.MechanicalUnits[1]));
+                Assert.Equal(-1, prediction.GetAmbientTemperature(b.SystemId, b.MechanicalUnits[0]));
             }
         }
     }
