@@ -4,6 +4,7 @@ using ABB.Robotics.RobotStudio.Stations;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -218,11 +219,23 @@ namespace ABB.Robotics.RobotStudio.Environment
             menu.Show(this, PointToClient(Cursor.Position));
         }
 
-        private static string ChooseFolder(string description)
+        /// <summary>
+        /// Asks for a folder's path, starting from the current folder; null when cancelled or when
+        /// there is no such folder.
+        /// </summary>
+        private string ChooseFolder(string caption)
         {
-            using (FolderBrowserDialog dialog = new FolderBrowserDialog { Description = description })
+            using (Form dialog = new Form { Text = caption, Size = new Size(520, 110), StartPosition = FormStartPosition.CenterParent })
             {
-                return dialog.ShowDialog() == DialogResult.OK ? dialog.SelectedPath : null;
+                TextBox path = new TextBox { Text = Directory.GetCurrentDirectory(), Dock = DockStyle.Top };
+                FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, Height = 34 };
+                Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
+                Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
+                buttons.Controls.AddRange(new Control[] { cancel, ok });
+                dialog.Controls.AddRange(new Control[] { path, buttons });
+                dialog.AcceptButton = ok;
+                dialog.CancelButton = cancel;
+                return dialog.ShowDialog(this) == DialogResult.OK && Directory.Exists(path.Text) ? path.Text : null;
             }
         }
     }
