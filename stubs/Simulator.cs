@@ -33,9 +33,9 @@ namespace ABB.Robotics.RobotStudio.Stations
         public static Task StartAsync()
         {
             SetState(SimulationState.Running);
-            List<RsMechanicalUnit> units = Station.ActiveStation.Irc5Controllers.SelectMany(c => c.MechanicalUnits)
-                .Where(u => u.Motion != null && u.Motion.Count > 0).ToList();
-            double endTime = units.Select(u => u.Motion.Last()[0]).DefaultIfEmpty(0).Max();
+            List<RsIrc5Controller> controllers = Station.ActiveStation.Irc5Controllers.ToList();
+            double endTime = controllers.SelectMany(c => c.MechanicalUnits).Where(u => u.Motion != null && u.Motion.Count > 0)
+                .Select(u => u.Motion.Last()[0]).DefaultIfEmpty(0).Max();
             List<DataRecorderDBSink> sinks = RecordingEnabled
                 ? DataRecorder.Sinks.OfType<DataRecorderDBSink>().Where(s => s.Enabled).ToList()
                 : new List<DataRecorderDBSink>();
@@ -44,15 +44,14 @@ namespace ABB.Robotics.RobotStudio.Stations
                 sink.StartSession();
                 foreach (DataRecorderSignal signal in sink.Signals)
                 {
-                    RsMechanicalUnit unit = Station.ActiveStation.Irc5Controllers.Where(c => c.SystemId == signal.SystemId)
+                    RsMechanicalUnit unit = controllers.Where(c => c.SystemId == signal.SystemId)
                         .SelectMany(c => c.MechanicalUnits).FirstOrDefault(u => u.Name == signal.UnitName);
-                    if (unit == null || !units.Contains(unit))
+                    foreach (double[] row in unit?.Motion ?? new double[0][])
                     {
-                        continue;
-                    }
-                    foreach (double[] row in unit.Motion.Where(r => signal.Column > 0 && signal.Column < r.Length))
-                    {
-                        sink.Log(signal, row[0], (float)row[signal.Column]);
+                        if (signal.Column > 0 && signal.Column < row.Length)
+                        {
+                            sink.Log(signal, row[0], (float)row[signal.Column]);
+                        }
                     }
                 }
             }

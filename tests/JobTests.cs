@@ -4,6 +4,7 @@ using RobotStudio.UI.DataRecorder;
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -110,6 +111,8 @@ namespace GearboxHeatPrediction.Tests
             using (Host host = new Host(false, Robot))
             {
                 host.OpenAndRecord();
+                ListView recordings = host.Find<ListView>("listViewRecordings");
+                typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(recordings, new object[] { EventArgs.Empty });
                 // At 40 °C the limits are 100 W, and 50 W with a fan. Joint 1 loses |speed| 10 plus
                 // the mean |torque| 15, 25 W, and with a fan half of that; joint a loses 15·a W.
                 Assert.Equal(new[]
@@ -120,7 +123,7 @@ namespace GearboxHeatPrediction.Tests
                     "4 | 60% | N/A | ",
                     "5 | 75% | N/A | ",
                     "6 | 90% | N/A | Reprogram"
-                }, host.Calculate());
+                }, host.Rows("listViewResult"));
             }
         }
 
