@@ -68,6 +68,16 @@ namespace GearboxHeatPrediction.Tests
         }
 
         /// <summary>
+        /// Writes a controller CTRL2 from the files, pairs of a name in its folder and content, and
+        /// adds it to the station as the host's Add controller does.
+        /// </summary>
+        public void AddController(params string[] files)
+        {
+            string folder = Write(Path.Combine(Folder, "added", "CTRL2"), files);
+            Station.AddController(RsIrc5Controller.Load(folder));
+        }
+
+        /// <summary>
         /// Asks UpdateCommandUI for every button of the group, in order, as the host does when
         /// idle, and gives the button with the id.
         /// </summary>

@@ -175,8 +175,7 @@ namespace GearboxHeatPrediction.Tests
 
                 // A robot added after the recording has no data in it.
                 host.Find<RadioButton>("radioButtonContinuous").Checked = true;
-                Host.Write(host.Folder, Robot.Select(f => f.Replace("CTRL/", "added/CTRL2/")).ToArray());
-                host.Station.AddController(RsIrc5Controller.Load(Path.Combine(host.Folder, "added", "CTRL2")));
+                host.AddController(Robot.Select(f => f.Replace("CTRL/", "")).ToArray());
                 host.Find<ListView>("listViewControllers").Items[1].Selected = true;
                 Assert.Equal("Missing controller data", Host.CloseMessageBox(() => host.Calculate()));
             }
@@ -189,8 +188,7 @@ namespace GearboxHeatPrediction.Tests
             {
                 host.Click("GearboxHeatSetup");
                 host.Click("GearboxHeatEnabled");
-                Host.Write(host.Folder, Robot.Select(f => f.Replace("CTRL/", "added/CTRL2/")).ToArray());
-                host.Station.AddController(RsIrc5Controller.Load(Path.Combine(host.Folder, "added", "CTRL2")));
+                host.AddController(Robot.Select(f => f.Replace("CTRL/", "")).ToArray());
                 Assert.Equal(24, host.Sink.Signals.Count);
                 Assert.Equal(new[] { "CTRL: T_ROB_1 <ROB_1>", "CTRL2: T_ROB_1 <ROB_1>" }, host.Rows("listViewControllers"));
 

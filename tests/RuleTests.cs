@@ -2,7 +2,6 @@ using ABB.Robotics.RobotStudio.Environment;
 using ABB.Robotics.RobotStudio.Stations;
 using System;
 using System.Drawing;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -142,8 +141,7 @@ namespace GearboxHeatPrediction.Tests
             {
                 host.OpenAndRecord();
                 Assert.Empty(host.Rows("listViewRecordings"));
-                Host.Write(host.Folder, "added/CTRL2/ROB_1.csv", Host.StandardMotion(10));
-                host.Station.AddController(RsIrc5Controller.Load(Path.Combine(host.Folder, "added", "CTRL2")));
+                host.AddController("ROB_1.csv", Host.StandardMotion(10));
                 host.Click("GearboxHeatPlay");
                 Assert.Equal(new[] { "Recording 2 | 0:00:01 | 2" }, host.Rows("listViewRecordings"));
 
