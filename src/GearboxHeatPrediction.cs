@@ -235,11 +235,17 @@ namespace GearboxHeatPrediction
             try
             {
                 Simulator.RecordingEnabled = true;
-                // The handler removes itself on completion; if the simulation never completes,
-                // recording stays true and play stays disabled.
+                // The handler removes itself when the simulation completes or is stopped.
                 Simulator.StateChanged += Simulator_StateChanged;
                 setupData.recording = true;
                 await Simulator.StartAsync();
+            }
+            catch
+            {
+                // A simulation that fails ends the recording too, so play is enabled again.
+                Simulator.StateChanged -= Simulator_StateChanged;
+                setupData.recording = false;
+                throw;
             }
             finally
             {
@@ -251,7 +257,7 @@ namespace GearboxHeatPrediction
 
         private static void Simulator_StateChanged(object sender, EventArgs e)
         {
-            if (Simulator.State == SimulationState.Completed)
+            if (Simulator.State == SimulationState.Completed || Simulator.State == SimulationState.Stopped)
             {
                 Simulator.StateChanged -= Simulator_StateChanged;
                 setupData.recording = false;

@@ -153,7 +153,7 @@ namespace GearboxHeatPrediction
             }
 
             // Get data
-            List<List<object>> recordedValues = LoadData(setupData.selectedSession, setupData.systemId, setupData.mech, false);
+            List<List<object>> recordedValues = LoadData(setupData.selectedSession, setupData.systemId, setupData.mech, true);
 
             // Calculate
             if (recordedValues.Count > 0)
@@ -725,22 +725,17 @@ namespace GearboxHeatPrediction
         {
             List<DataRecorderDBSink.Signal> list = new List<DataRecorderDBSink.Signal>();
 
-            // Get signals for joints
+            // Get signals for joints; a signal that the session lacks keeps its place as null, so
+            // that each joint keeps its columns.
             for (int i = 0; i < 6; i++)
             {
                 // Get torque out
                 DataRecorderDBSink.Signal signal = GetSignal(session, systemId, mechUnit, i, FeedbackSumTorqueSignal);
-                if (signal != null)
-                {
-                    list.Add(signal);
-                }
+                list.Add(signal);
 
                 // Get speed out
                 signal = GetSignal(session, systemId, mechUnit, i, FeedbackSpeedSignal);
-                if (signal != null)
-                {
-                    list.Add(signal);
-                }
+                list.Add(signal);
             }
 
             return list;
@@ -770,10 +765,10 @@ namespace GearboxHeatPrediction
             var formData = new List<List<object>>(); // [[time, values...], [time, values...], ...]
             List<DataRecorderDBSink.Signal> signals = GetSignalList(session, systemId, mechUnit);
             // no signals found
-            if (signals.Count == 0)
+            if (signals.All(s => s == null))
                 return formData;
 
-            var signalIds = signals.ToDictionary(s => s.SignalId, s => signals.IndexOf(s));
+            var signalIds = signals.Where(s => s != null).ToDictionary(s => s.SignalId, s => signals.IndexOf(s));
 
             var signalValues = new Dictionary<int, object>();
             // Log items are grouped into rows by time rounded to milliseconds. Values are
@@ -793,6 +788,13 @@ namespace GearboxHeatPrediction
 
                 for (int i = 0; i < signals.Count; i++)
                 {
+                    // A signal that the session lacks reads as zero, so the row still counts as
+                    // complete.
+                    if (signals[i] == null)
+                    {
+                        row.Add(0.0);
+                        continue;
+                    }
                     object value = null;
                     signalValues.TryGetValue(signals[i].SignalId, out value);
                     if (value != null)
@@ -863,11 +865,12 @@ namespace GearboxHeatPrediction
             // Add event handlers.
             Project.ActiveProjectChanged += new EventHandler(UIEnvironment_Exited);
             DataRecorder = Simulator.DataRecorder;
-            // Do not duplicate sink
+            // Do not duplicate sink: one already registered under the name is used instead
             if (DataRecorder.Sinks["SinkPrediction"] is DataRecorderDBSink d)
             {
-                return;
+                _dbSink = d;
             }
+            else
                 DataRecorder.Sinks.Add(_dbSink);
             // Get signals from robot
             DataRecording.UpdateAvailableSignals(DataRecorder, RsControllers);
@@ -879,14 +882,14 @@ namespace GearboxHeatPrediction
             // possible that sink was NOT in the collection
             if (DataRecorder.Sinks["SinkPrediction"] is DataRecorderDBSink d)
             {
-                // Removes this instance's sink, which may differ from the registered one found by
-                // name.
+                // Removes this instance's sink, which is the one registered under the name.
                 DataRecorder.Sinks.Remove(_dbSink);
             }  
         }
 
         private void UIEnvironment_Exited(object sender, EventArgs e)
         {
+            Project.ActiveProjectChanged -= new EventHandler(UIEnvironment_Exited);
             if (_dbSink == null)
                 return;
 

@@ -366,6 +366,7 @@ namespace GearboxHeatPrediction
 
       if (DataRecorderDbSink != null)
       {
+        DataRecorder.Sinks.DataRecorderSinkAdded -= Sinks_DataRecorderSinkAdded;
         DataRecorderDbSink.SessionEnded += DBSink_SessionEnded;
       }
     }

@@ -1,3 +1,4 @@
+using ABB.Robotics.RobotStudio;
 using ABB.Robotics.RobotStudio.Environment;
 using ABB.Robotics.RobotStudio.Stations;
 using RobotStudio.UI.DataRecorder;
@@ -94,6 +95,14 @@ namespace GearboxHeatPrediction.Tests
                 Assert.True(host.Button("GearboxHeatPlay").CompletionTask.IsCompleted);
                 Assert.Equal(new[] { "Recording 1 | 0:00:01 | 1" }, host.Rows("listViewRecordings"));
                 Assert.True(host.Button("GearboxHeatPlay").Enabled);
+
+                // A simulation that fails to start leaves Start Recording enabled.
+                EventHandler fail = (sender, e) => throw new InvalidOperationException();
+                Simulator.StateChanged += fail;
+                host.Click("GearboxHeatPlay");
+                Simulator.StateChanged -= fail;
+                Assert.True(host.Button("GearboxHeatPlay").CompletionTask.IsFaulted);
+                Assert.True(host.Button("GearboxHeatPlay").Enabled);
             }
             using (Host host = new Host(true, Robot))
             {
@@ -124,6 +133,27 @@ namespace GearboxHeatPrediction.Tests
                     "5 | 75% | N/A | ",
                     "6 | 90% | N/A | Reprogram"
                 }, host.Rows("listViewResult"));
+            }
+
+            // A recording without joint 1's torque keeps the other joints' columns; joint 1 loses
+            // only its |speed| 10.
+            using (Host host = new Host(false, Robot))
+            {
+                host.Click("GearboxHeatSetup");
+                host.Sink.Signals.RemoveAt(0);
+                host.Click("GearboxHeatEnabled");
+                host.Click("GearboxHeatPlay");
+                Assert.Equal(new[] { "1 | 10% | 10% | ", "2 | 30% | 30% | ", "3 | 45% | N/A | " }, host.Calculate().Take(3));
+            }
+
+            // A sink already registered under the prediction's name is the one recorded and read.
+            using (Host host = new Host(false, Robot))
+            {
+                Simulator.DataRecorder.Sinks.Add(new DataRecorderDBSink("SinkPrediction", Path.Combine(host.Folder, "old.db"), new DataRecorderSignal[0], "old"));
+                host.OpenAndRecord();
+                string[] rows = null;
+                Assert.Null(Host.CloseMessageBox(() => rows = host.Calculate()));
+                Assert.Equal("2 | 30% | 30% | ", rows[1]);
             }
         }
 
