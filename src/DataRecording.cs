@@ -13,7 +13,7 @@ namespace GearboxHeatPrediction
     {
         internal static void UpdateAvailableSignals(DataRecorderBase recorder, RsIrc5ControllerCollection rsCtrls)
         {
-            var sink = recorder.Sinks["SinkPrediction"];
+            var sink = recorder.Sinks[Constants.SinkName];
             // Clearing and refilling happen under one lock so that readers never see a half-built
             // list.
             lock (sink.Signals)
@@ -36,13 +36,13 @@ namespace GearboxHeatPrediction
                     {
                         // Six axes are assumed per robot, and two motion signals are added per
                         // axis, so one robot yields 12 signals.
-                        for (int axis = 0; axis < 6; ++axis)
+                        for (int axis = 0; axis < Constants.Joints; ++axis)
                         {
-                            DataRecorderSignal sig = StationsHelper.GetMotionSignal(rsController, mech.Name, axis, 1613, motionSignalInfo, "");
+                            DataRecorderSignal sig = StationsHelper.GetMotionSignal(rsController, mech.Name, axis, Prediction.FeedbackSumTorqueSignal, motionSignalInfo, "");
 
                             dataRecorderSink.Signals.Add(sig);
 
-                            DataRecorderSignal sig2 = StationsHelper.GetMotionSignal(rsController, mech.Name, axis, 1565, motionSignalInfo, "");
+                            DataRecorderSignal sig2 = StationsHelper.GetMotionSignal(rsController, mech.Name, axis, Prediction.FeedbackSpeedSignal, motionSignalInfo, "");
 
                             dataRecorderSink.Signals.Add(sig2);
                         }

@@ -210,7 +210,7 @@ namespace GearboxHeatPrediction
                     EnablePrediction();
                     enabled = !enabled;
                     // The sink may be absent, in which case only the flag changes.
-                    var dataRecorderDBSink = Simulator.DataRecorder.Sinks["SinkPrediction"] as DataRecorderDBSink;
+                    var dataRecorderDBSink = Simulator.DataRecorder.Sinks[Constants.SinkName] as DataRecorderDBSink;
 
                     if (dataRecorderDBSink != null)
                     {

@@ -13,8 +13,8 @@ namespace GearboxHeatPrediction
 {
     public class Prediction
     {
-        private const int FeedbackSumTorqueSignal = 1613;
-        private const int FeedbackSpeedSignal = 1565;
+        internal const int FeedbackSumTorqueSignal = 1613;
+        internal const int FeedbackSpeedSignal = 1565;
 
         private DataRecorderDBSink _dbSink;
         private DataRecorderDBSink.DataStore _ctx;
@@ -78,7 +78,7 @@ namespace GearboxHeatPrediction
             if (result)
             {
                 //Calculate gearPowerLossLimit
-                for (int i = 0; i < 6; i++)
+                for (int i = 0; i < Constants.Joints; i++)
                 {
                     // Only the six no-fan entries get limits here, since only they are counted
                     // below.
@@ -86,7 +86,7 @@ namespace GearboxHeatPrediction
                 }
                 int countMotorFans = 0;
                 // Check that there is at least one fan
-                for (int i = 0; i < 6; i++)
+                for (int i = 0; i < Constants.Joints; i++)
                 {
                     // Relies on ReadMocCfg having filled all twelve entries.
                     if (_jointCfg[i].fanPossible) countMotorFans++;
@@ -251,7 +251,7 @@ namespace GearboxHeatPrediction
                 // whole number. For example, 2 s of waiting at a 0.004 s step gives 500 samples.
                 double waitingCycles = Convert.ToInt64(waitingTime / timeStep);
                 
-                for (int joint = 0; joint < 6; joint++)
+                for (int joint = 0; joint < Constants.Joints; joint++)
                 {
                     // Each row holds the time in column 0, then for each joint its torque at
                     // column 2*joint+1 and its speed at 2*joint+2, in the order GetSignalList adds
@@ -268,9 +268,9 @@ namespace GearboxHeatPrediction
                         AddSuppliedEnergy(tk, vk, joint);
                         // Entries 6..11 are the fan variants of joints 0..5 and receive the same
                         // standstill samples.
-                        if (joint < 6 && _jointCfg[joint + 6].fanPossible)
+                        if (joint < Constants.Joints && _jointCfg[joint + Constants.Joints].fanPossible)
                         {
-                            AddSuppliedEnergy(tk, vk, joint + 6);
+                            AddSuppliedEnergy(tk, vk, joint + Constants.Joints);
                         }
                     }
                 }
@@ -328,7 +328,7 @@ namespace GearboxHeatPrediction
                     AddWaitingTimeEnergy(temporaryValues, TimeRow);
                 }
                 int enoughData = 0;
-                for (int joint = 0; joint < 6; joint++)
+                for (int joint = 0; joint < Constants.Joints; joint++)
                 {
                     object temporaryValue = row[joint * 2 + 1];
                     if (temporaryValue != null)
@@ -350,13 +350,13 @@ namespace GearboxHeatPrediction
                         // no usable configuration.
                         _jointEnergy[enoughData].fanPossible = false;
                     }
-                    if (_jointCfg[enoughData + 6].fanPossible)
+                    if (_jointCfg[enoughData + Constants.Joints].fanPossible)
                     {
-                        AddSuppliedEnergy(tk, vk, enoughData + 6);
+                        AddSuppliedEnergy(tk, vk, enoughData + Constants.Joints);
                     }
                     else
                     {
-                        _jointEnergy[enoughData + 6].fanPossible = false;
+                        _jointEnergy[enoughData + Constants.Joints].fanPossible = false;
                     }
                     enoughData++;
                 }
@@ -560,13 +560,13 @@ namespace GearboxHeatPrediction
                     // i.
                     _jointCfg.Add(new JointCfg());
                     string instanceName = r + "_sis_joint_";
-                    if (i < 6)
+                    if (i < Constants.Joints)
                     {
                         instanceName += i;
                     }
                     else
                     {
-                        instanceName = instanceName + (i - 6) + "_fan";
+                        instanceName = instanceName + (i - Constants.Joints) + "_fan";
                     }
 
                     _jointCfg[i].motorHeatTransferFactor = config.TryGetAttributeValue<double>(
@@ -727,7 +727,7 @@ namespace GearboxHeatPrediction
 
             // Get signals for joints; a signal that the session lacks keeps its place as null, so
             // that each joint keeps its columns.
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < Constants.Joints; i++)
             {
                 // Get torque out
                 DataRecorderDBSink.Signal signal = GetSignal(session, systemId, mechUnit, i, FeedbackSumTorqueSignal);
@@ -861,12 +861,12 @@ namespace GearboxHeatPrediction
             IList<DataRecorderSignal> recordingSignalsChart = new List<DataRecorderSignal>();
 
             string tempFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            _dbSink = new DataRecorderDBSink("SinkPrediction", tempFile, recordingSignalsChart, Guid.NewGuid().ToString());
+            _dbSink = new DataRecorderDBSink(Constants.SinkName, tempFile, recordingSignalsChart, Guid.NewGuid().ToString());
             // Add event handlers.
             Project.ActiveProjectChanged += new EventHandler(UIEnvironment_Exited);
             DataRecorder = Simulator.DataRecorder;
             // Do not duplicate sink: one already registered under the name is used instead
-            if (DataRecorder.Sinks["SinkPrediction"] is DataRecorderDBSink d)
+            if (DataRecorder.Sinks[Constants.SinkName] is DataRecorderDBSink d)
             {
                 _dbSink = d;
             }
@@ -880,7 +880,7 @@ namespace GearboxHeatPrediction
         {
             DataRecorder = Simulator.DataRecorder;
             // possible that sink was NOT in the collection
-            if (DataRecorder.Sinks["SinkPrediction"] is DataRecorderDBSink d)
+            if (DataRecorder.Sinks[Constants.SinkName] is DataRecorderDBSink d)
             {
                 // Removes this instance's sink, which is the one registered under the name.
                 DataRecorder.Sinks.Remove(_dbSink);

@@ -337,7 +337,7 @@ namespace GearboxHeatPrediction
       DataRecorder = Simulator.DataRecorder;
       // The sink may not exist yet. In that case its arrival is awaited through
       // DataRecorderSinkAdded.
-      DataRecorderDbSink = DataRecorder.Sinks["SinkPrediction"] as DataRecorderDBSink;
+      DataRecorderDbSink = DataRecorder.Sinks[Constants.SinkName] as DataRecorderDBSink;
 
       if (DataRecorderDbSink != null)
       {
@@ -362,7 +362,7 @@ namespace GearboxHeatPrediction
 
     private void Sinks_DataRecorderSinkAdded(object sender, DataRecorderSinkAddedEventArgs e)
     {
-      DataRecorderDbSink = DataRecorder.Sinks["SinkPrediction"] as DataRecorderDBSink;
+      DataRecorderDbSink = DataRecorder.Sinks[Constants.SinkName] as DataRecorderDBSink;
 
       if (DataRecorderDbSink != null)
       {
@@ -516,7 +516,7 @@ namespace GearboxHeatPrediction
       {
         listViewResult.Items.Clear();
 
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < Constants.Joints; i++)
         {
           ListViewItem newItem = null;
           newItem = new ListViewItem((i + 1).ToString());
@@ -530,9 +530,9 @@ namespace GearboxHeatPrediction
             newItem.SubItems.Add("");
           }
 
-          if (e.JointEnergy[i + 6].fanPossible)
+          if (e.JointEnergy[i + Constants.Joints].fanPossible)
           {
-            newItem.SubItems.Add(Math.Round(e.JointEnergy[i + 6].percentageOfPowerLimit)
+            newItem.SubItems.Add(Math.Round(e.JointEnergy[i + Constants.Joints].percentageOfPowerLimit)
               .ToString() + "%");
           }
           else
@@ -540,9 +540,9 @@ namespace GearboxHeatPrediction
             newItem.SubItems.Add(GearboxResource.NotAvailable);
           }
 
-          if (e.JointEnergy[i + 6].fanPossible)
+          if (e.JointEnergy[i + Constants.Joints].fanPossible)
           {
-            newItem.SubItems.Add(GetRecommendation(e.JointEnergy[i].percentageOfPowerLimit, e.JointEnergy[i + 6].percentageOfPowerLimit));
+            newItem.SubItems.Add(GetRecommendation(e.JointEnergy[i].percentageOfPowerLimit, e.JointEnergy[i + Constants.Joints].percentageOfPowerLimit));
           }
           else if (e.JointEnergy[i].fanPossible)
           {
@@ -561,9 +561,9 @@ namespace GearboxHeatPrediction
             listViewResult.Items[i].SubItems[1].BackColor = GetResultColor(-1);
           }
 
-          if (e.JointEnergy[i + 6].fanPossible)
+          if (e.JointEnergy[i + Constants.Joints].fanPossible)
           {
-            listViewResult.Items[i].SubItems[2].BackColor = GetResultColor(e.JointEnergy[i + 6].percentageOfPowerLimit);
+            listViewResult.Items[i].SubItems[2].BackColor = GetResultColor(e.JointEnergy[i + Constants.Joints].percentageOfPowerLimit);
           }
         }
       }
