@@ -11,7 +11,7 @@ namespace GearboxHeatPrediction
         public GearboxHeatWindow(SetupData setupData, Prediction prediction)
         {
             Caption = GearboxResource.GearboxHeatPrediction;
-            Control = (new SetupCtrl(ref setupData, prediction));
+            Control = new SetupCtrl(ref setupData, prediction);
         }
     }
 }

@@ -327,7 +327,6 @@ namespace GearboxHeatPrediction
                     // check.
                     AddWaitingTimeEnergy(temporaryValues, TimeRow);
                 }
-                int enoughData = 0;
                 for (int joint = 0; joint < Constants.Joints; joint++)
                 {
                     object temporaryValue = row[joint * 2 + 1];
@@ -338,27 +337,25 @@ namespace GearboxHeatPrediction
                     if (temporaryValue != null)
                     { vk = Math.Abs(Convert.ToDouble(temporaryValue)); }
                     else { vk = 0; }
-                    // enoughData always equals joint, so entry joint receives the no-fan sample
-                    // and entry joint+6 the fan sample.
-                    if (_jointCfg[enoughData].fanPossible)
+                    // Entry joint receives the no-fan sample and entry joint+6 the fan sample.
+                    if (_jointCfg[joint].fanPossible)
                     {
-                        AddSuppliedEnergy(tk, vk, enoughData);
+                        AddSuppliedEnergy(tk, vk, joint);
                     }
                     else
                     {
                         // The result entry is flagged so the caller can tell that this joint has
                         // no usable configuration.
-                        _jointEnergy[enoughData].fanPossible = false;
+                        _jointEnergy[joint].fanPossible = false;
                     }
-                    if (_jointCfg[enoughData + Constants.Joints].fanPossible)
+                    if (_jointCfg[joint + Constants.Joints].fanPossible)
                     {
-                        AddSuppliedEnergy(tk, vk, enoughData + Constants.Joints);
+                        AddSuppliedEnergy(tk, vk, joint + Constants.Joints);
                     }
                     else
                     {
-                        _jointEnergy[enoughData + Constants.Joints].fanPossible = false;
+                        _jointEnergy[joint + Constants.Joints].fanPossible = false;
                     }
-                    enoughData++;
                 }
                 rowValues = row;
                 TimePrevRow = Convert.ToDouble(row[0]);
@@ -370,7 +367,7 @@ namespace GearboxHeatPrediction
             // Without a session duration, no tail after the last sample is added.
             if (duration !=null)
             {
-                waitingTIme = Math.Round(Convert.ToDouble(duration) - TimeForRecording, 3);
+                waitingTIme = Math.Round(duration.Value - TimeForRecording, 3);
             }
             // Time between the last logged row and the end of the session is treated as
             // standstill, using the same tolerance as the gap filling.
@@ -745,10 +742,9 @@ namespace GearboxHeatPrediction
         {
 
             // Get list of matching signals from Recorder
-            List<DataRecorderDBSink.Signal> tmpSignals = new List<DataRecorderDBSink.Signal>();
             // A signal matches when its id contains the system id, the unit name as a path
             // segment, and the joint and signal number. If several match, the first is used.
-            tmpSignals = _ctx.GetSignals(session.SessionId).Where(s => s.Id.Contains(systemId) && s.Id.Contains("\\" + mechUnit.Name + "\\") && s.Id.Contains("\\" + joint.ToString() + "\\" + signal.ToString())).ToList();
+            List<DataRecorderDBSink.Signal> tmpSignals = _ctx.GetSignals(session.SessionId).Where(s => s.Id.Contains(systemId) && s.Id.Contains("\\" + mechUnit.Name + "\\") && s.Id.Contains("\\" + joint.ToString() + "\\" + signal.ToString())).ToList();
             if (tmpSignals.Count != 0)
             {
                 return tmpSignals[0];
@@ -880,7 +876,7 @@ namespace GearboxHeatPrediction
         {
             DataRecorder = Simulator.DataRecorder;
             // possible that sink was NOT in the collection
-            if (DataRecorder.Sinks[Constants.SinkName] is DataRecorderDBSink d)
+            if (DataRecorder.Sinks[Constants.SinkName] is DataRecorderDBSink)
             {
                 // Removes this instance's sink, which is the one registered under the name.
                 DataRecorder.Sinks.Remove(_dbSink);

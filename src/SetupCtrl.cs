@@ -466,7 +466,7 @@ namespace GearboxHeatPrediction
       {
         // NumberStyles.None accepts digits only, so " 5" or "+5" fail. A failed parse leaves
         // numberOfCycles at 0.
-        res = ((int.TryParse(textBoxCycles.Text, NumberStyles.None, CultureInfo.InvariantCulture, out SetupData.numberOfCycles)));
+        res = int.TryParse(textBoxCycles.Text, NumberStyles.None, CultureInfo.InvariantCulture, out SetupData.numberOfCycles);
         if (res)
         {
           if (SetupData.numberOfCycles < 1)
@@ -490,7 +490,7 @@ namespace GearboxHeatPrediction
       {
         // Only the invariant decimal point is allowed: "1.5" parses, "1,5" does not. Valid range
         // is (0, 3600] seconds, and a failed parse leaves 0.
-        res = (double.TryParse(textBoxWaitingTime.Text, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out SetupData.waitingtimeSeconds));
+        res = double.TryParse(textBoxWaitingTime.Text, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out SetupData.waitingtimeSeconds);
         if (res)
         {
           if (SetupData.waitingtimeSeconds <= 0 || SetupData.waitingtimeSeconds > 3600)
@@ -518,8 +518,7 @@ namespace GearboxHeatPrediction
 
         for (int i = 0; i < Constants.Joints; i++)
         {
-          ListViewItem newItem = null;
-          newItem = new ListViewItem((i + 1).ToString());
+          ListViewItem newItem = new ListViewItem((i + 1).ToString());
           if (e.JointEnergy[i].fanPossible)
           {
             newItem.SubItems.Add(Math.Round(e.JointEnergy[i].percentageOfPowerLimit, 0)
