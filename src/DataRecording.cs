@@ -38,13 +38,13 @@ namespace GearboxHeatPrediction
                         // axis, so one robot yields 12 signals.
                         for (int axis = 0; axis < Constants.Joints; ++axis)
                         {
-                            DataRecorderSignal sig = StationsHelper.GetMotionSignal(rsController, mech.Name, axis, Prediction.FeedbackSumTorqueSignal, motionSignalInfo, "");
+                            DataRecorderSignal torqueSignal = StationsHelper.GetMotionSignal(rsController, mech.Name, axis, Prediction.FeedbackSumTorqueSignal, motionSignalInfo, "");
 
-                            dataRecorderSink.Signals.Add(sig);
+                            dataRecorderSink.Signals.Add(torqueSignal);
 
-                            DataRecorderSignal sig2 = StationsHelper.GetMotionSignal(rsController, mech.Name, axis, Prediction.FeedbackSpeedSignal, motionSignalInfo, "");
+                            DataRecorderSignal speedSignal = StationsHelper.GetMotionSignal(rsController, mech.Name, axis, Prediction.FeedbackSpeedSignal, motionSignalInfo, "");
 
-                            dataRecorderSink.Signals.Add(sig2);
+                            dataRecorderSink.Signals.Add(speedSignal);
                         }
                     }
                 }

@@ -239,14 +239,14 @@ namespace GearboxHeatPrediction
             // false is returned, which Calculate reports as a waiting-time error.
             if ((TimeForRecording + waitingTime) <= 3600)
             {
-                double timePrevRow = 0;
+                double timeLastButOneRow = 0;
                 if (numberOfRowsInRecording > 1)
                 {
-                    timePrevRow = Convert.ToDouble(recordedValues[numberOfRowsInRecording - 2][0]);
+                    timeLastButOneRow = Convert.ToDouble(recordedValues[numberOfRowsInRecording - 2][0]);
                 }
                 // The sample step is taken from the last two rows and rounded to milliseconds.
                 // With a single row, the step equals that row's own time.
-                double timeStep = Math.Round(TimeForRecording - timePrevRow, 3);
+                double timeStep = Math.Round(TimeForRecording - timeLastButOneRow, 3);
                 // Number of standstill samples that fill the waiting time, rounded to the nearest
                 // whole number. For example, 2 s of waiting at a 0.004 s step gives 500 samples.
                 double waitingCycles = Convert.ToInt64(waitingTime / timeStep);
@@ -284,25 +284,25 @@ namespace GearboxHeatPrediction
             double tk;
             double vk;
             double TimePrevRow = 0;
-            double TimeRow = 0;
+            double TimeBetweenRows = 0;
             List<object> rowValues = values.First();
             int numberOfRowsInRecording = values.Count;
             double TimeForRecording = Convert.ToDouble(values[numberOfRowsInRecording - 1][0]);
-            double timePrevRow = 0;
+            double timeLastButOneRow = 0;
             if (numberOfRowsInRecording > 1)
             {
-                timePrevRow = Convert.ToDouble(values[numberOfRowsInRecording - 2][0]);
+                timeLastButOneRow = Convert.ToDouble(values[numberOfRowsInRecording - 2][0]);
             }
-            double timeStep = Math.Round(TimeForRecording - timePrevRow, 3);
+            double timeStep = Math.Round(TimeForRecording - timeLastButOneRow, 3);
             int rowNumber = 0;
 
             foreach (List<object> row in values)
             {
-                TimeRow = Math.Round(Convert.ToDouble(row[0]) - TimePrevRow, 3);
+                TimeBetweenRows = Math.Round(Convert.ToDouble(row[0]) - TimePrevRow, 3);
                 // A gap longer than the step plus a 4 ms tolerance is filled with standstill
                 // samples, except after the first row (TimePrevRow is still 0 there). For example,
                 // with a 0.004 s step, a 0.012 s gap adds 0.012/0.004 = 3 samples.
-                if (TimeRow > (timeStep + 0.004) && TimePrevRow > 0)
+                if (TimeBetweenRows > (timeStep + 0.004) && TimePrevRow > 0)
                 {
                     // Time between rows is greater than increment
                     // Temporary table to repeat current data to fit with timeStep.
@@ -325,7 +325,7 @@ namespace GearboxHeatPrediction
                     // The two-row table gives AddWaitingTimeEnergy a step of exactly timeStep, and
                     // its result is ignored here because the gap always fits within the hour
                     // check.
-                    AddWaitingTimeEnergy(temporaryValues, TimeRow);
+                    AddWaitingTimeEnergy(temporaryValues, TimeBetweenRows);
                 }
                 for (int joint = 0; joint < Constants.Joints; joint++)
                 {
@@ -363,15 +363,15 @@ namespace GearboxHeatPrediction
             }
 
             // Add data for time between last recorded data and end of recording
-            double waitingTIme = 0;
+            double waitingTime = 0;
             // Without a session duration, no tail after the last sample is added.
             if (duration !=null)
             {
-                waitingTIme = Math.Round(duration.Value - TimeForRecording, 3);
+                waitingTime = Math.Round(duration.Value - TimeForRecording, 3);
             }
             // Time between the last logged row and the end of the session is treated as
             // standstill, using the same tolerance as the gap filling.
-            if (waitingTIme > (timeStep + 0.004))
+            if (waitingTime > (timeStep + 0.004))
             {
                 // Temporary table to repeat current data to fit with timeStep.
                 List<List<Object>> temporaryValues = new List<List<Object>>();
@@ -388,7 +388,7 @@ namespace GearboxHeatPrediction
                 // First row of temporary table has the time from previous row
                 temporaryValues[0][0] = TimePrevRow; // First row has time from previous row 
                 temporaryValues[1][0] = Math.Round(TimePrevRow + timeStep, 3); // Second row has time of the current row
-                AddWaitingTimeEnergy(temporaryValues, waitingTIme);
+                AddWaitingTimeEnergy(temporaryValues, waitingTime);
             }
         }
 
@@ -859,7 +859,7 @@ namespace GearboxHeatPrediction
             string tempFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             _dbSink = new DataRecorderDBSink(Constants.SinkName, tempFile, recordingSignalsChart, Guid.NewGuid().ToString());
             // Add event handlers.
-            Project.ActiveProjectChanged += new EventHandler(UIEnvironment_Exited);
+            Project.ActiveProjectChanged += new EventHandler(Project_ActiveProjectChanged);
             DataRecorder = Simulator.DataRecorder;
             // Do not duplicate sink: one already registered under the name is used instead
             if (DataRecorder.Sinks[Constants.SinkName] is DataRecorderDBSink d)
@@ -883,9 +883,9 @@ namespace GearboxHeatPrediction
             }  
         }
 
-        private void UIEnvironment_Exited(object sender, EventArgs e)
+        private void Project_ActiveProjectChanged(object sender, EventArgs e)
         {
-            Project.ActiveProjectChanged -= new EventHandler(UIEnvironment_Exited);
+            Project.ActiveProjectChanged -= new EventHandler(Project_ActiveProjectChanged);
             if (_dbSink == null)
                 return;
 

@@ -14,14 +14,14 @@ namespace GearboxHeatPrediction
         private bool result;
         private List<JointEnergy> jointEnergy;
 
-        public PredictionEventArgs(bool bResult, bool bCycle, bool bWaiting, List<JointEnergy> j)
+        public PredictionEventArgs(bool bResult, bool bCycle, bool bWaiting, List<JointEnergy> jointEnergies)
         {
             result = bResult;
             cycleError = bCycle;
             waitingError = bWaiting;
             // The list is stored by reference, so later changes by the caller are visible through
             // the event args.
-            jointEnergy = j;
+            jointEnergy = jointEnergies;
         }
 
         public bool CycleError { get => cycleError; set => cycleError = value; }

@@ -157,8 +157,8 @@ namespace GearboxHeatPrediction
         {
           foreach (RsTask task in rsRobotController.Tasks)
           {
-            Mechanism machanism = task.Mechanism;
-            RsMechanicalUnit[] mechanicalUnit = rsRobotController.FindMechanicalUnitsByMechanism(machanism);
+            Mechanism mechanism = task.Mechanism;
+            RsMechanicalUnit[] mechanicalUnit = rsRobotController.FindMechanicalUnitsByMechanism(mechanism);
 
             // Only display robots
             if (mechanicalUnit[0].MechanicalUnitType == MechanicalUnitType.Robot)
@@ -373,13 +373,13 @@ namespace GearboxHeatPrediction
 
     private void DBSink_SessionEnded(object sender, DataRecorderDBSink.SessionEndedEventArgs e)
     {
-      DataRecorderDBSink.Session session2 = DataRecorderDbSink.DBStuff.GetSession(e.SessionId);
+      DataRecorderDBSink.Session session = DataRecorderDbSink.DBStuff.GetSession(e.SessionId);
 
       // A null Duration passes this test, but AddItemToListViewRecordings then adds nothing, while
       // recording is still cleared.
-      if (session2 != null && !(session2.Duration < 0.2))
+      if (session != null && !(session.Duration < 0.2))
       {
-        AddItemToListViewRecordings(session2);
+        AddItemToListViewRecordings(session);
         SetupData.recording = false;
       }
     }
@@ -392,13 +392,13 @@ namespace GearboxHeatPrediction
         // and shows as "0:00:02.5".
         string time = new TimeSpan((long)Math.Round(session.Duration.Value * 1e+7, 3)).ToString(_durationFormat);
         // The third value, the session id, has no column and is not shown.
-        ListViewItem listViewItem1 = new ListViewItem(new[] { session.Name, time, session.SessionId.ToString() });
-        listViewItem1.Tag = session;
+        ListViewItem listViewItem = new ListViewItem(new[] { session.Name, time, session.SessionId.ToString() });
+        listViewItem.Tag = session;
         if (listViewRecordings.Items.Count == 0)
         {
-          listViewItem1.Selected = true;
+          listViewItem.Selected = true;
         }
-        listViewRecordings.Items.Add(listViewItem1);
+        listViewRecordings.Items.Add(listViewItem);
       }
     }
 
@@ -724,11 +724,11 @@ namespace GearboxHeatPrediction
 
         if (listViewControllers.SelectedItems[0].Tag != null)
         {
-          CtrlValue ctrlValue1 = (CtrlValue)listViewControllers.SelectedItems[0].Tag;
-          RsIrc5Controller rsRobotController = ctrlValue1.Ctrl;
+          CtrlValue ctrlValue = (CtrlValue)listViewControllers.SelectedItems[0].Tag;
+          RsIrc5Controller rsRobotController = ctrlValue.Ctrl;
 
           SetupData.systemId = rsRobotController.SystemId;
-          SetupData.mech = ctrlValue1.Mech;
+          SetupData.mech = ctrlValue.Mech;
 
           if (checkBoxDefaultTemperature.Checked)
           {
