@@ -764,8 +764,6 @@ namespace GearboxHeatPrediction
             if (signals.All(s => s == null))
                 return formData;
 
-            var signalIds = signals.Where(s => s != null).ToDictionary(s => s.SignalId, s => signals.IndexOf(s));
-
             var signalValues = new Dictionary<int, object>();
             // Log items are grouped into rows by time rounded to milliseconds. Values are
             // remembered in signalValues, so a signal missing at some time repeats its last value.
@@ -854,10 +852,6 @@ namespace GearboxHeatPrediction
 
         private void InitializeRecording()
         {
-            IList<DataRecorderSignal> recordingSignalsChart = new List<DataRecorderSignal>();
-
-            string tempFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            _dbSink = new DataRecorderDBSink(Constants.SinkName, tempFile, recordingSignalsChart, Guid.NewGuid().ToString());
             // Add event handlers.
             Project.ActiveProjectChanged += new EventHandler(Project_ActiveProjectChanged);
             DataRecorder = Simulator.DataRecorder;
@@ -867,7 +861,13 @@ namespace GearboxHeatPrediction
                 _dbSink = d;
             }
             else
+            {
+                IList<DataRecorderSignal> recordingSignalsChart = new List<DataRecorderSignal>();
+
+                string tempFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+                _dbSink = new DataRecorderDBSink(Constants.SinkName, tempFile, recordingSignalsChart, Guid.NewGuid().ToString());
                 DataRecorder.Sinks.Add(_dbSink);
+            }
             // Get signals from robot
             DataRecording.UpdateAvailableSignals(DataRecorder, RsControllers);
         }
